@@ -1,0 +1,10 @@
+namespace Garvanex.Mobile.Views
+{
+    public partial class FilterPage : Xamarin.Forms.ContentPage
+    {
+        public FilterPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
