@@ -1,3 +1,4 @@
+using Autofac;
 using Garvanex.Mobile.Assets;
 using Garvanex.Mobile.ViewModels;
 using Garvanex.Mobile.Views;

@@ -97,15 +97,17 @@ namespace Garvanex.Mobile.ViewModels
             this.NavigateToPrivacyPolicyCommand = new DebouncedDelegateCommand(this.ExecuteNavigateToPrivacyPolicy);
             this.NavigateToTermsOfUseCommand = new DebouncedDelegateCommand(this.ExecuteNavigateToTermsOfUse);
             this.CanGetLocation = true;
-            this.HasFacebook = !Api.IsNortera();
+            this.HasFacebook = !Api.IsKeyfuels();
         }
 
         public void OnNavigatingTo(INavigationParameters parameters)
         {
         }
 
-        public void OnNavigatedTo(INavigationParameters parameters)
+        public async void OnNavigatedTo(INavigationParameters parameters)
         {
+            await this._permissionsHandler.EnsureFileStoragePermissionsAsync();
+            await this._imageCache.CacheImages();
         }
 
         public void OnNavigatedFrom(INavigationParameters parameters)
@@ -331,17 +333,17 @@ namespace Garvanex.Mobile.ViewModels
         /// </summary>
         private void ExecuteNavigateToWebsiteCommand()
         {
-            if (Api.IsDorvonia())
+            if (Api.IsAllstar())
             {
                 Device.OpenUri(new Uri("https://www.brand-one.example"));
             }
 
-            if (Api.IsNortera())
+            if (Api.IsKeyfuels())
             {
                 Device.OpenUri(new Uri("http://www.brand-two.example/"));
             }
 
-            if (Api.IsVELDEVIO())
+            if (Api.IsTFCC())
             {
                 Device.OpenUri(new Uri("https://www.brand-three.example/"));
             }
@@ -349,17 +351,17 @@ namespace Garvanex.Mobile.ViewModels
 
         private void ExecuteNavigateToTwitterCommand()
         {
-            if (Api.IsDorvonia())
+            if (Api.IsAllstar())
             {
                 Device.OpenUri(new Uri("https://www.twitter.com/BrandOneExample"));
             }
 
-            if (Api.IsNortera())
+            if (Api.IsKeyfuels())
             {
                 Device.OpenUri(new Uri("https://twitter.com/brandtwoexample"));
             }
 
-            if (Api.IsVELDEVIO())
+            if (Api.IsTFCC())
             {
                 Device.OpenUri(new Uri("https://twitter.com/brandthreeexample"));
             }
@@ -371,12 +373,12 @@ namespace Garvanex.Mobile.ViewModels
         /// </summary>
         private void ExecuteNavigateToFacebookCommand()
         {
-            if (Api.IsDorvonia())
+            if (Api.IsAllstar())
             {
                 Device.OpenUri(new Uri("https://www.facebook.com/BrandOneExample/"));
             }
 
-            if (Api.IsVELDEVIO())
+            if (Api.IsTFCC())
             {
                 Device.OpenUri(new Uri("https://www.facebook.com/BrandThreeExample"));
             }
@@ -384,17 +386,17 @@ namespace Garvanex.Mobile.ViewModels
 
         private void ExecuteNavigateToTermsOfUse()
         {
-            if (Api.IsDorvonia())
+            if (Api.IsAllstar())
             {
                 Device.OpenUri(new Uri("https://www.brand-one.example/terms-of-use/"));
             }
 
-            if (Api.IsNortera())
+            if (Api.IsKeyfuels())
             {
                 Device.OpenUri(new Uri("https://www.brand-two.example/terms-of-use/"));
 
             }
-            if (Api.IsVELDEVIO())
+            if (Api.IsTFCC())
             {
                 Device.OpenUri(new Uri("https://www.brand-three.example/terms-of-use/"));
             }
@@ -402,17 +404,17 @@ namespace Garvanex.Mobile.ViewModels
 
         private void ExecuteNavigateToPrivacyPolicy()
         {
-            if (Api.IsDorvonia())
+            if (Api.IsAllstar())
             {
                 Device.OpenUri(new Uri("https://www.brand-one.example/privacy-policy/"));
             }
 
-            if (Api.IsNortera())
+            if (Api.IsKeyfuels())
             {
                 Device.OpenUri(new Uri("https://www.brand-two.example/privacy-policy/"));
 
             }
-            if (Api.IsVELDEVIO())
+            if (Api.IsTFCC())
             {
                 Device.OpenUri(new Uri("https://www.brand-three.example/privacy-policy/"));
             }

@@ -1,7 +1,6 @@
 using Autofac;
 using Garvanex.Sdk;
 using Garvanex.Sdk.FuelSites.List;
-using Garvanex.Sdk.Models;
 using Garvanex.Sdk.Products.List;
 using Garvanex.Sdk.Products;
 using System;
@@ -32,12 +31,12 @@ using Application = Xamarin.Forms.Application;
 using Device = Xamarin.Forms.Device;
 using Microsoft.AppCenter.Analytics;
 using Garvanex.Sdk.Images;
-using static Garvanex.Mobile.Core.Services.AuthenticationService;
 using Microsoft.AppCenter.Crashes;
 using Garvanex.Sdk.Route.FindRouteDirections;
 using System.Reactive;
 using Garvanex.Mobile.ViewModels.Shared;
-using AppSettings = Garvanex.Mobile.Core.AppSettings;
+using AppSettings = Garvanex.Mobile.AppSettings;
+using MvvmHelpers;
 
 
 namespace Garvanex.Mobile.ViewModels

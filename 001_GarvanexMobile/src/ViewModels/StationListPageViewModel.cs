@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Garvanex.Mobile.Content;
 using Garvanex.Mobile.Controls.Commands;
 using Garvanex.Mobile.Core;
 using Garvanex.Mobile.Models.FuelSites;
@@ -75,7 +74,7 @@ namespace Garvanex.Mobile.ViewModels
 
         public DelegateCommand<FuelSite> GetDirectionsToFuelSiteCommand { get; }
         public DelegateCommand<FuelSite> AddFuelSiteToRouteCommand { get; }
-        public DebouncedDelegateCommand RemoveFuelSiteFromRouteCommand { get; }
+        public DelegateCommand RemoveFuelSiteFromRouteCommand { get; }
 
         public StationListPageViewModel(
             INavigationService navigationService,
@@ -86,7 +85,7 @@ namespace Garvanex.Mobile.ViewModels
             NavigateBackCommand = new DebouncedDelegateCommand(ExecuteNavigateBackCommand);
             GetDirectionsToFuelSiteCommand = new DelegateCommand<FuelSite>(ExecuteGetDirectionsToFuelSiteCommand);
             AddFuelSiteToRouteCommand = new DelegateCommand<FuelSite>(ExecuteAddFuelSiteToRouteCommand);
-            RemoveFuelSiteFromRouteCommand = new DebouncedDelegateCommand(ExecuteRemoveFuelSiteFromRouteCommand);
+            RemoveFuelSiteFromRouteCommand = new DelegateCommand(ExecuteRemoveFuelSiteFromRouteCommand);
             // bool.Parse throws FormatException unless the string is "True" or "False" (any case,
             // trimmed) and ArgumentNullException on null, so the constructor fails on any other
             // value.

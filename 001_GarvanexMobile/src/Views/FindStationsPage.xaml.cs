@@ -1,6 +1,5 @@
 using System;
 using Garvanex.Mobile.ViewModels;
-using Garvanex.Sdk.Helper;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

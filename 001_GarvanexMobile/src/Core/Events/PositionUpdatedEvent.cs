@@ -1,7 +1,5 @@
 using Prism.Events;
 using Garvanex.Sdk.Route;
-using Garvanex.Sdk.Core;
-using Garvanex.Sdk.Position;
 using Garvanex.Mobile.Core;
 
 namespace Garvanex.Mobile.Core.Events

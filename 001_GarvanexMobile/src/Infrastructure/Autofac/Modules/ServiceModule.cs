@@ -58,6 +58,7 @@ namespace Garvanex.Mobile.Infrastructure.Autofac.Modules
             builder.RegisterType<FuelSiteService>().As<IFuelSiteService>().SingleInstance();
             builder.RegisterType<FuelSiteClusterManager>().As<IFuelSiteClusterManager>().SingleInstance();
             builder.RegisterType<PermissionsHandler>().As<IPermissionsHandler>().SingleInstance();
+            builder.RegisterType<NativeMapOpeningService>().As<INativeMapOpeningService>().SingleInstance();
         }
     }
 }
