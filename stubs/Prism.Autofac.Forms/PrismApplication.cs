@@ -87,12 +87,14 @@ namespace Prism.Autofac
 
     public abstract class PrismApplication : Application
     {
+        private readonly AutofacContainerRegistry registry;
+
         /// <summary>The application's own navigation service, for its first page.</summary>
         public INavigationService NavigationService { get; }
 
         protected PrismApplication(IPlatformInitializer initializer = null)
         {
-            var registry = new AutofacContainerRegistry { Application = this };
+            registry = new AutofacContainerRegistry { Application = this };
             registry.Builder.RegisterType<PageDialogService>().As<IPageDialogService>().SingleInstance();
             RegisterTypes(registry);
             initializer?.RegisterTypes(registry);
@@ -101,6 +103,10 @@ namespace Prism.Autofac
             NavigationService = new PageNavigationService(registry, null);
             OnInitialized();
         }
+
+        /// <summary>The phone's back button: back from the page on top, as its own navigation service goes back.</summary>
+        public System.Threading.Tasks.Task GoBackAsync()
+            => new PageNavigationService(registry, PageNavigationService.CurrentPage(this)).GoBackAsync();
 
         protected abstract void RegisterTypes(IContainerRegistry containerRegistry);
 

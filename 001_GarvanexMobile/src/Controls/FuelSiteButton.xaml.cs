@@ -105,8 +105,9 @@ namespace Garvanex.Mobile.Controls
             if (instance.HasRoute)
             {
                 // With a route, only the shown site that is also the selected one offers removal.
-                // Any other shown site offers adding.
-                instance.FuelSiteButtonState = instance.SelectedFuelSite == instance.CurrentFuelSite
+                // Any other shown site offers adding. Sites are matched by Id, since a new search
+                // or route brings new instances of the same sites.
+                instance.FuelSiteButtonState = instance.SelectedFuelSite?.Id == instance.CurrentFuelSite?.Id
                     ? FuelSiteState.RemoveFromRoute
                     : FuelSiteState.AddToRoute;
                 return;

@@ -1265,10 +1265,9 @@ namespace Garvanex.Mobile.ViewModels
             // not shown during or after it; a failed search leaves it empty.
             VisibleFuelSites = new ObservableCollection<FuelSite>();
             var sites = await FindFuelSitesInRegionAsync(VisibleRegion);
-            foreach (var fuelSite in sites ?? new List<FuelSite>())
-            {
-                VisibleFuelSites.Add(fuelSite);
-            }
+            // Replaced rather than added to, so two searches under way at once (the page navigated
+            // back to starts one in OnNavigatingTo and one in OnNavigatedTo) do not list a site twice.
+            VisibleFuelSites = new ObservableCollection<FuelSite>(sites ?? new List<FuelSite>());
 
             ResetMapRadiusBuffer();
             OnRenderingPins?.Invoke(this, EventArgs.Empty);
