@@ -19,7 +19,7 @@ namespace Garvanex.Tests
     public class SdkTests
     {
         // The settings GarvanexClientModule gives every client.
-        private static readonly RefitSettings AppSettings = new RefitSettings(new NewtonsoftJsonContentSerializer(new JsonSerializerSettings
+        internal static readonly RefitSettings AppSettings = new RefitSettings(new NewtonsoftJsonContentSerializer(new JsonSerializerSettings
         {
             ContractResolver = new CamelCasePropertyNamesContractResolver(),
             Converters = { new StringEnumConverter() }
