@@ -20,23 +20,9 @@ namespace Garvanex.Mobile.Host
 
         public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state));
 
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (Thread.CurrentThread == Thread)
-                d(state);
-            else
-                using (var done = new ManualResetEventSlim())
-                {
-                    Post(s => { d(s); done.Set(); }, state);
-                    done.Wait();
-                }
-        }
-
         public override void OperationStarted() => Interlocked.Increment(ref operations);
 
         public override void OperationCompleted() => Interlocked.Decrement(ref operations);
-
-        public override SynchronizationContext CreateCopy() => this;
 
         /// <summary>Called after each piece of work the loop runs.</summary>
         public event Action AfterWork;

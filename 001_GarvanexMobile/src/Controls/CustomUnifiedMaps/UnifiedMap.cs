@@ -77,8 +77,6 @@ namespace Garvanex.Mobile.Controls.CustomUnifiedMaps
 
         public void OnPinClicked(IMapPin pin) => PinClicked?.Invoke(this, new MapEventArgs<IMapAnnotation>(pin));
 
-        public void OnPinLongClicked(IMapPin pin) => PinLongClicked?.Invoke(this, new MapEventArgs<IMapAnnotation>(pin));
-
         public void OnMapClicked(Position position) => MapClicked?.Invoke(this, new MapEventArgs<Position>(position));
     }
 }
