@@ -104,9 +104,12 @@ namespace Prism.Autofac
             OnInitialized();
         }
 
+        /// <summary>The page on top: the last modal page, else the NavigationPage's current page.</summary>
+        public Page CurrentPage => PageNavigationService.CurrentPage(this);
+
         /// <summary>The phone's back button: back from the page on top, as its own navigation service goes back.</summary>
         public System.Threading.Tasks.Task GoBackAsync()
-            => new PageNavigationService(registry, PageNavigationService.CurrentPage(this)).GoBackAsync();
+            => new PageNavigationService(registry, CurrentPage).GoBackAsync();
 
         protected abstract void RegisterTypes(IContainerRegistry containerRegistry);
 
