@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Garvanex.Mobile.Controls.CustomUnifiedMaps;
 using Garvanex.Mobile.Host;
 using Xamarin.Forms;
@@ -51,5 +52,9 @@ namespace Garvanex.Tests
         }
 
         public void Dispose() => Host.Dispose();
+
+        /// <summary>Before any test builds a view model: Rx reads its platform layer once, when first used.</summary>
+        [ModuleInitializer]
+        internal static void CountReactiveWork() => ReactiveWorkCounter.Install();
     }
 }
