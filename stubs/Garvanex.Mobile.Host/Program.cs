@@ -1,5 +1,5 @@
 // The phone host stand-in's start: the app on a stand-in phone, driven by a user's touches read one a
-// line from standard input (show, type, tap, switch, pin, map, pan, back, wait, quit).
+// line from standard input (show, type, tap, switch, pin, hold, map, pan, back, wait, quit).
 using System;
 
 namespace Garvanex.Mobile.Host

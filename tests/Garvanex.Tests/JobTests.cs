@@ -99,13 +99,14 @@ namespace Garvanex.Tests
         }
 
         [Fact]
-        public void TappingPinsSelectsASiteTheMapClearsItAndAClusterZoomsIn()
+        public void TappingOrHoldingPinsSelectsASiteTheMapClearsItAndAClusterZoomsIn()
         {
             using var phone = new Phone().SearchSheffield();
             var viewModel = phone.ViewModel<ShowStationsPageViewModel>();
             var pin = (FuelSitePin)phone.Map.Pins.First(x => x.Id == "4");
+            var index = phone.Map.Pins.ToList().IndexOf(pin);
 
-            var shown = phone.Do($"pin {phone.Map.Pins.ToList().IndexOf(pin)}", "show");
+            var shown = phone.Do($"pin {index}", "show");
             Assert.Same(pin.FuelSite, viewModel.SelectedFuelSite);
             Assert.Contains("text: ESSO Chapeltown", shown);
             Assert.Contains("text: Burncross Road, Sheffield, WF2 8AE", shown);
@@ -114,6 +115,7 @@ namespace Garvanex.Tests
             phone.Do("map");
             Assert.Null(viewModel.SelectedFuelSite);
             Assert.DoesNotContain("ESSO", phone.Do("show"));
+            Assert.Contains("text: ESSO Chapeltown", phone.Do($"hold {index}", "show"));
 
             phone.Do("pan 53.5 -1.5 500", "pin 0");
             Assert.InRange(viewModel.VisibleRegion.LatitudeDegrees, 0.19, 0.25);

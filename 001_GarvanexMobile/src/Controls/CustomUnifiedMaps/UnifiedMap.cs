@@ -9,7 +9,7 @@ namespace Garvanex.Mobile.Controls.CustomUnifiedMaps
     /// <summary>
     /// The map view. A platform renderer draws Pins and Overlays, carries out the moves asked for
     /// with MoveToRegion and MoveToUserLocation, and reports back through the On* methods: the
-    /// region it then shows and the taps on pins and on the map.
+    /// region it then shows, the taps and long presses on pins and the taps on the map.
     /// </summary>
     public class UnifiedMap : View
     {
@@ -76,6 +76,8 @@ namespace Garvanex.Mobile.Controls.CustomUnifiedMaps
         }
 
         public void OnPinClicked(IMapPin pin) => PinClicked?.Invoke(this, new MapEventArgs<IMapAnnotation>(pin));
+
+        public void OnPinLongClicked(IMapPin pin) => PinLongClicked?.Invoke(this, new MapEventArgs<IMapAnnotation>(pin));
 
         public void OnMapClicked(Position position) => MapClicked?.Invoke(this, new MapEventArgs<Position>(position));
     }
