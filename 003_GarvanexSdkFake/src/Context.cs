@@ -39,7 +39,7 @@ namespace Garvanex.Sdk.Fake
                 },
                 new Product
                 {
-                    Id = "3",
+                    Id = "5",
                     Name = "Dorvonia Supermarket Blue",
                     ImageUrl = "https://cdn.example/cards/dorvonia-supermarket-card_hr-blue.png"
                 },
@@ -125,7 +125,7 @@ namespace Garvanex.Sdk.Fake
                         },
                         new Product
                         {
-                            Id = "2",
+                            Id = "3",
                             Name = "Dorvonia Plus",
                             ImageUrl = "https://cdn.example/cards/dorvonia-plus-visa_front.png"
                         },
@@ -173,7 +173,7 @@ namespace Garvanex.Sdk.Fake
                         },
                         new Product
                         {
-                            Id = "2",
+                            Id = "3",
                             Name = "Dorvonia Plus",
                             ImageUrl = "https://cdn.example/cards/dorvonia-plus-visa_front.png"
                         },

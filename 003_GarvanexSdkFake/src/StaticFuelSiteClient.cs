@@ -21,8 +21,8 @@ namespace Garvanex.Sdk.Fake
             CancellationToken cancellationToken = default(CancellationToken))
         {
             // The five-second wait imitates a slow backend, so callers can exercise loading
-            // states.
-            await Task.Delay(5000);
+            // states; a cancelled token ends it.
+            await Task.Delay(5000, cancellationToken);
 
             // Any positive Skip gets an empty response, so paging stops after the first page. A
             // Skip of zero or less returns the full list.
@@ -59,7 +59,7 @@ namespace Garvanex.Sdk.Fake
                         SlowChargePoints = x.SlowChargePoints,
                         RapidChargePoints = x.RapidChargePoints,
                         FastChargePoints = x.FastChargePoints,
-                        UltraRapidChargePoints = x.RapidChargePoints
+                        UltraRapidChargePoints = x.UltraRapidChargePoints
                     },
                     ProductIds = x.Products.Select(y => new ProductIdsProjection
                     {

@@ -17,8 +17,9 @@ namespace Garvanex.Tests
             var sites = await new StaticFuelSiteClient().ListAsync(new ListFuelSitesRequest(), new string[0], new string[0]);
             Assert.True(watch.ElapsedMilliseconds >= 4900);
             Assert.Equal(new[] { "2", "3", "4" }, sites.Sites.Select(x => x.Id));
-            Assert.Equal(new[] { "2", "2", "4" }, sites.Sites.ElementAt(2).ProductIds.Select(x => x.Id));
+            Assert.Equal(new[] { "2", "3", "4" }, sites.Sites.ElementAt(2).ProductIds.Select(x => x.Id));
             Assert.Equal(new LatLng(53.555449, -1.505055), sites.Sites.First().Position);
+            Assert.Equal(21, sites.Sites.First().Services.UltraRapidChargePoints);
             Assert.Empty((await new StaticFuelSiteClient().ListAsync(new ListFuelSitesRequest { Skip = 1 }, null, null)).Sites);
 
             var products = await new StaticProductsClient().ListAsync(0, 100);
