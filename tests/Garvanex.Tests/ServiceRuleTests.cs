@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -167,6 +168,17 @@ namespace Garvanex.Tests
             Assert.True(new LatLng(51.12345671, 2) == new LatLng(51.1234567, 2));
             Assert.NotEqual(new LatLng(51.1234568, 2), new LatLng { Latitude = 51.123456789, Longitude = 2 });
             Assert.True(new LatLng(1, 2) != new LatLng(2, 1));
+
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("53.5,-1.25", new LatLng(53.5, -1.25).ToString());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

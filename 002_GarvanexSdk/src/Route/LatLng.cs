@@ -32,9 +32,9 @@ namespace Garvanex.Sdk.Route
         }
         public override string ToString()
         {
-            // Formats as "lat,lng" with the current culture, so in some cultures the decimal point
-            // becomes a comma.
-            return $"{Latitude},{Longitude}";
+            // Formats as "lat,lng" with a decimal point whatever the current culture, so the comma
+            // only ever separates the two parts.
+            return FormattableString.Invariant($"{Latitude},{Longitude}");
         }
         public override int GetHashCode()
         {
