@@ -57,6 +57,12 @@ namespace Garvanex.Tests
                 Assert.Contains("OPEN APP SETTINGS", printed);
                 Assert.IsType<FindStationsPage>(phone.Host.CurrentPage);
             }
+
+            using (var phone = new Phone("granted").SearchSheffield())
+            {
+                Assert.Contains("ALERT Location not available", phone.Do("tap <U+F1AC>"));
+                Assert.Equal(53.377301, phone.Map.VisibleRegion.Center.Latitude, 5);
+            }
         }
 
         [Fact]
@@ -175,6 +181,10 @@ namespace Garvanex.Tests
             Assert.False(viewModel.HasRoute);
             Assert.Empty(viewModel.Overlays);
             Assert.DoesNotContain("WaypointPin", phone.PinKinds);
+
+            var failed = phone.Do("tap \"Plan journey\"", "type LocationFromEntry Current Location", "type To Leeds", "tap \"Show route\"");
+            Assert.Contains("ALERT Unable to plot route", failed);
+            Assert.False(viewModel.BusyIndicator.IsBusy);
         }
 
         [Fact]
@@ -223,7 +233,8 @@ namespace Garvanex.Tests
         {
             using var phone = new Phone().SearchSheffield();
             phone.Do("tap Filters", "tap \"Choose a card\"");
-            var filter = phone.ViewModel<CardsPageViewModel>().FuelSiteFilter;
+            var cards = phone.ViewModel<CardsPageViewModel>();
+            var filter = cards.FuelSiteFilter;
 
             var shown = phone.Do("switch \"Dorvonia One Fuel\"", "show");
             Assert.Equal(new[] { "Dorvonia One Fuel" }, filter.Products.Where(x => x.IsSelected).Select(x => x.Item.Name));
@@ -238,6 +249,9 @@ namespace Garvanex.Tests
 
             phone.Do("back");
             Assert.Contains("link: Dorvonia One Fuel", phone.Do("show"));
+
+            phone.Do("tap \"Choose a card\"", "switch \"Dorvonia Monitor\"");
+            Assert.Equal("Dorvonia One Fuel", cards.SelectedProduct.Item.Name);
         }
 
         [Fact]
@@ -248,6 +262,8 @@ namespace Garvanex.Tests
 
             var shown = phone.Do("show");
             Assert.IsType<StationListPage>(phone.Host.CurrentPage);
+            Assert.True(phone.ViewModel<StationListPageViewModel>().IsListVisible);
+            Assert.DoesNotContain("No sites found", shown);
             Assert.Contains("text: JET petrol station", shown);
             Assert.Contains("text: Peel Ave, Durkar, Wakefield, WF2 7UA", shown);
             Assert.Equal(3, shown.Split('\n').Count(x => x.Contains("link: Set Waypoint")));

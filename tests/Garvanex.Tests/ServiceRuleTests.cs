@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -10,6 +11,7 @@ using System.Threading.Tasks;
 using Akavache;
 using Garvanex.Mobile;
 using Garvanex.Mobile.Controls.CustomUnifiedMaps;
+using Garvanex.Mobile.Core;
 using Garvanex.Mobile.Core.Services;
 using Garvanex.Mobile.Models.FuelSites;
 using Garvanex.Mobile.ViewModels.Shared;
@@ -179,6 +181,26 @@ namespace Garvanex.Tests
             {
                 CultureInfo.CurrentCulture = culture;
             }
+        }
+
+        [Fact]
+        public async Task HttpLoggingHandlerWritesTheRequestAndTheResponse()
+        {
+            using var server = new LocalHttpServer(r => LocalHttpServer.Json("{\"sites\":[]}"));
+            var log = new StringWriter();
+            var listener = new TextWriterTraceListener(log);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                await new HttpClient(new HttpLoggingHandler(new HttpClientHandler())).GetAsync(server.Url + "sites/list?Skip=0");
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
+
+            Assert.Contains("GET /sites/list?Skip=0", log.ToString());
+            Assert.Contains("- Response] {\"sites\":[]}", log.ToString());
         }
     }
 }

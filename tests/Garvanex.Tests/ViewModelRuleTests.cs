@@ -58,6 +58,11 @@ namespace Garvanex.Tests
             Assert.Equal("229", loaded.FuelSiteFilter.Products.Single(x => x.IsSelected).Item.Id);
             Assert.Equal(new[] { 0 }, (await Load(30)).Skips);
             Assert.Equal(new[] { 0, 100 }, (await Load(100)).Skips);
+
+            var unloaded = MapViewModel(new FakeProductsClient { Reply = (skip, take) => Products(skip, skip == 0 ? 3 : 0) });
+            unloaded.FuelSiteFilter.Products = null;
+            await Invoke(unloaded, "PopulateProductsAsync");
+            Assert.Equal(3, unloaded.ProductList.Count);
         }
 
         [Fact]
@@ -74,6 +79,8 @@ namespace Garvanex.Tests
                 }
             };
             var viewModel = MapViewModel(sites: service);
+            await Invoke(viewModel, "ExecuteSearchAreaAsync");
+            Assert.False(viewModel.BusyIndicator.IsBusy);
 
             var found = await (Task<List<FuelSite>>)Invoke(viewModel, "FindFuelSitesInRegionAsync", new MapRegion(new Position(53, -1), 0, 0));
 
@@ -150,6 +157,21 @@ namespace Garvanex.Tests
             Assert.Equal("c9.png", await ImageFor(12, images));
             Assert.Equal("petrolStationMarker.png", await ImageFor(2, new FindImagesResponse { Clusters = images.Clusters.Skip(1).ToList() }));
             Assert.Equal("petrolStationMarker.png", await ImageFor(3, null));
+        }
+
+        [Fact]
+        public async Task AWaypointPinWithItsOwnImageStillMovesItsClusterOntoTheSite()
+        {
+            TestPlatform.Ensure();
+            using var server = new LocalHttpServer(r => (200, "image/png", new byte[] { 1, 2, 3 }));
+            var site = Site("1", 53.1, -1);
+            var cluster = new ClusteredFuelSitePin(new List<FuelSite> { site, Site("2", 53.3, -1) });
+
+            var pin = await FuelSiteWaypointPin.GenerateFuelSitePinAsync(site, cluster, server.Url + "waypoint.png");
+
+            Assert.IsType<StreamImageSource>(pin.Image);
+            Assert.Same(cluster, pin.Cluster);
+            Assert.Equal(53.1, cluster.Location.Latitude);
         }
 
         [Fact]

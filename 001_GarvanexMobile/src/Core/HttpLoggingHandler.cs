@@ -44,8 +44,6 @@ namespace Garvanex.Mobile.Core
 
         private bool ShouldSkipContentLogging(Uri uri)
         {
-            // This result is computed in SendAsync but never consulted, so bodies on these paths
-            // are still read when text-based.
             if (pathsToSkipContentLogging.Contains(uri.AbsolutePath))
             {
                 return true;
@@ -99,10 +97,10 @@ namespace Garvanex.Mobile.Core
 
                     builder.AppendLine(requestIdentifier + " Content:");
 
-                    // StringContent is read whatever its headers say; other content is read only
-                    // when a Content-Type header names a text type, so binary uploads are not
-                    // turned into strings.
-                    if (request.Content is System.Net.Http.StringContent || this.IsTextBasedContentType(request.Headers) || this.IsTextBasedContentType(request.Content.Headers))
+                    // Nothing is read on the paths to skip. Elsewhere StringContent is read
+                    // whatever its headers say; other content is read only when a Content-Type
+                    // header names a text type, so binary uploads are not turned into strings.
+                    if (!skipContentLogging && (request.Content is System.Net.Http.StringContent || this.IsTextBasedContentType(request.Headers) || this.IsTextBasedContentType(request.Content.Headers)))
                     {
                         // Reading here buffers the request body before it is sent.
                         var result = await request.Content.ReadAsStringAsync();
@@ -145,7 +143,7 @@ namespace Garvanex.Mobile.Core
 
                     // Content-Type normally sits in the content headers; response.Headers is
                     // checked as well but seldom holds it.
-                    if (response.Content is System.Net.Http.StringContent || this.IsTextBasedContentType(response.Headers) || this.IsTextBasedContentType(response.Content.Headers))
+                    if (!skipContentLogging && (response.Content is System.Net.Http.StringContent || this.IsTextBasedContentType(response.Headers) || this.IsTextBasedContentType(response.Content.Headers)))
                     {
                         // Reading buffers the body; callers can still read it afterwards because
                         // HttpContent keeps the buffered copy.
@@ -175,6 +173,7 @@ namespace Garvanex.Mobile.Core
             finally
             {
                 watch.Stop();
+                Debug.WriteLine(builder.ToString());
             }
         }
 

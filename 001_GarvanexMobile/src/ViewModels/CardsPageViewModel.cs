@@ -7,7 +7,7 @@ using Xamarin.Forms;
 
 namespace Garvanex.Mobile.ViewModels
 {
-    public class CardsPageViewModel : BindableBase, INavigatingAware
+    public class CardsPageViewModel : BindableBase, INavigatingAware, INavigatedAware
     {
         private readonly INavigationService navigationService;
         private FuelSiteFilter fuelSiteFilter;
@@ -47,7 +47,7 @@ namespace Garvanex.Mobile.ViewModels
                     {
                         // Removing before adding keeps one handler per product when this page is
                         // navigated to again with the same filter, so a selection change is
-                        // handled once, not once per visit.
+                        // handled once, not once per visit. OnNavigatedFrom removes them.
                         product.PropertyChanged -= this.SelectedStatusChanged;
                         product.PropertyChanged += this.SelectedStatusChanged;
                     }
@@ -74,6 +74,27 @@ namespace Garvanex.Mobile.ViewModels
                         this.DeselectProducts();
                     }
                 }
+            }
+        }
+
+        public void OnNavigatedTo(INavigationParameters parameters)
+        {
+        }
+
+        /// <summary>
+        /// The page is left only by going back, so the shared filter's products stop calling this
+        /// view model, which would otherwise live and react as long as the filter does.
+        /// </summary>
+        public void OnNavigatedFrom(INavigationParameters parameters)
+        {
+            if (this.FuelSiteFilter == null)
+            {
+                return;
+            }
+
+            foreach (var product in this.FuelSiteFilter.Products)
+            {
+                product.PropertyChanged -= this.SelectedStatusChanged;
             }
         }
 

@@ -526,9 +526,8 @@ namespace Garvanex.Mobile.ViewModels
                 FuelSiteFilter.Clear = false;
 
                 // Snapshot of the previous selection so reloaded products keep their IsSelected
-                // state by Id; Products must be non-null here or ToList throws into the catch
-                // below.
-                var oldProducts = FuelSiteFilter.Products.ToList();
+                // state by Id; null when the filter had no products.
+                var oldProducts = FuelSiteFilter.Products?.ToList();
                 FuelSiteFilter.Products = new List<SelectableItemWrapper<Product>>();
                 while (true)
                 {
@@ -628,23 +627,28 @@ namespace Garvanex.Mobile.ViewModels
 
         void RenderClusters()
         {
-            if (VisibleRegion == null || VisibleFuelSites == null || !VisibleFuelSites.Any())
+            // Runs on a pool thread, so it takes the lock the main thread holds while it reorders
+            // the sites or resets the radius buffer.
+            lock (_lockObject)
             {
-                return;
+                if (VisibleRegion == null || VisibleFuelSites == null || !VisibleFuelSites.Any())
+                {
+                    return;
+                }
+
+                // The radius buffer holds the radius of the last rendered clusters; a new render is
+                // skipped when the bounding-box radius has moved by less than 0.1, so plain panning
+                // at the same zoom does not recluster.
+                double? previousRadius = mapRadiusBuffer.IsEmpty ? null : mapRadiusBuffer.Front();
+                var newRadius = VisibleRegion.ToRadiusOfBoundingBox();
+
+                if (previousRadius != null && Math.Abs(previousRadius.Value - newRadius) < 0.1)
+                    return;
+
+                var clusters = fuelSiteClusterManager.GenerateClusters(VisibleRegion, VisibleFuelSites.ToList());
+                Device.BeginInvokeOnMainThread(async () => { await PlotPins(clusters); });
+                mapRadiusBuffer.PushFront(newRadius);
             }
-
-            // The radius buffer holds the radius of the last rendered clusters; a new render is
-            // skipped when the bounding-box radius has moved by less than 0.1, so plain panning at
-            // the same zoom does not recluster.
-            double? previousRadius = mapRadiusBuffer.IsEmpty ? null : mapRadiusBuffer.Front();
-            var newRadius = VisibleRegion.ToRadiusOfBoundingBox();
-
-            if (previousRadius != null && Math.Abs(previousRadius.Value - newRadius) < 0.1)
-                return;
-
-            var clusters = fuelSiteClusterManager.GenerateClusters(VisibleRegion, VisibleFuelSites.ToList());
-            Device.BeginInvokeOnMainThread(async () => { await PlotPins(clusters); });
-            mapRadiusBuffer.PushFront(newRadius);
         }
 
         void ExecuteVisibleRegionChanged(MapRegion region)
@@ -754,7 +758,9 @@ namespace Garvanex.Mobile.ViewModels
             }
             catch (Exception e)
             {
+                // Reported, then passed on, so the caller shows its alert and stops the search.
                 Crashes.TrackError(e);
+                throw;
             }
         }
 
@@ -954,14 +960,14 @@ namespace Garvanex.Mobile.ViewModels
 
 	                ReorderVisibleSites();
 	                
-	                // Releases the AddBusy at the start of this method; on failure the catch does
-	                // not release it.
+	                // Releases the AddBusy at the start of this method; on failure the catch does.
 	                BusyIndicator.RemoveBusy();
                 });
             }
             catch (Exception e)
             {
                 Crashes.TrackError(e);
+                BusyIndicator.RemoveBusy();
                 await pageDialogs.DisplayAlertAsync("Unable to plot route",
                     "Sorry, we were unable to plot your route, please ensure your from and to are correct", "OK");
             }
@@ -972,7 +978,10 @@ namespace Garvanex.Mobile.ViewModels
             // Pushing -9999 makes the next radius differ from the front by far more than 0.1, so
             // the next RenderClusters call always regenerates clusters even if the zoom is
             // unchanged.
-            mapRadiusBuffer.PushFront(-9999);
+            lock (_lockObject)
+            {
+                mapRadiusBuffer.PushFront(-9999);
+            }
         }
 
         async void ExecuteCloseJourneyPlannerCommand()
@@ -1253,13 +1262,11 @@ namespace Garvanex.Mobile.ViewModels
 
         async Task ExecuteSearchAreaAsync()
         {
-            BusyIndicator.AddBusy();
-
-            // Returns after AddBusy without a matching RemoveBusy when no region is known yet,
-            // leaving the busy count raised.
+            // Returns before AddBusy when no region is known yet, so nothing is left to release.
             if(VisibleRegion == null)
                 return;
-            
+
+            BusyIndicator.AddBusy();
             ShowSearchArea = false;
             // A fresh collection is assigned before the search so sites from an earlier search are
             // not shown during or after it; a failed search leaves it empty.
@@ -1289,7 +1296,7 @@ namespace Garvanex.Mobile.ViewModels
                 
                 // The text "Current Location" (any case) means the device position is used instead
                 // of geocoding.
-                if (LocationFrom.StartsWith("Current Location", StringComparison.InvariantCultureIgnoreCase))
+                if (LocationFrom?.StartsWith("Current Location", StringComparison.InvariantCultureIgnoreCase) == true)
                 {
                     var get = false;
                     try

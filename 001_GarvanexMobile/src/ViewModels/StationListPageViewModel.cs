@@ -106,8 +106,8 @@ namespace Garvanex.Mobile.ViewModels
                         // Only the products themselves are kept, unwrapped, whether or not they
                         // are selected in the filter.
                         ProductList = ShowStationsPageViewModel.FuelSiteFilter.Products.Select(x => x.Item).ToList();
-                        // True only when there are no visible fuel sites.
-                        IsListVisible = ShowStationsPageViewModel.VisibleFuelSites.Count == 0;
+                        // True only when there are visible fuel sites.
+                        IsListVisible = ShowStationsPageViewModel.VisibleFuelSites.Count > 0;
                     }
                 }
             }

@@ -48,7 +48,7 @@ namespace Garvanex.Mobile.Controls.Pins
                 // Loads the url through FFImageLoading as a PNG stream. Any failure falls back to
                 // the plain pin.
                 var stream = await FFImageLoading.ImageService.Instance.LoadUrl(pinUrl).AsPNGStreamAsync();
-                return new FuelSiteWaypointPin(fuelSite)
+                return new FuelSiteWaypointPin(fuelSite, cluster)
                 {
                     Image = ImageSource.FromStream(() => stream)
                 };

@@ -163,14 +163,12 @@ namespace Garvanex.Mobile.ViewModels.Shared
             {
                 return true;
             }
-            // Products are compared by summing each selected item's hash divided by the list
-            // length, using integer division; e.g. with 3 products and hashes 10 and 20 selected
-            // the sum is 3 + 6 = 9. Different selections can give the same sum, and a null list
-            // counts as 0.
+            // Products are compared as the sets of selected items, whatever their order; a null
+            // list counts as none selected.
             return
                 hgvFriedly == other.hgvFriedly && lcvFriendly == other.lcvFriendly && open24Hours == other.open24Hours &&
-                (products?.Where(x => x.IsSelected).Sum(x => (x.Item.GetHashCode() / products.Count)) ?? 0) ==
-                (other.Products?.Where(x => x.IsSelected).Sum(x => (x.Item.GetHashCode() / other.Products.Count)) ?? 0);
+                new HashSet<Product>(products?.Where(x => x.IsSelected).Select(x => x.Item) ?? Enumerable.Empty<Product>())
+                    .SetEquals(other.Products?.Where(x => x.IsSelected).Select(x => x.Item) ?? Enumerable.Empty<Product>());
         }
 
         public override bool Equals(object obj)
@@ -193,14 +191,15 @@ namespace Garvanex.Mobile.ViewModels.Shared
         public override int GetHashCode()
         {
             // The ?? 0 binds to the whole XOR expression, so a null Products list makes the hash 0
-            // regardless of the flags.
+            // regardless of the flags. Selected items are combined by XOR, so their order does not
+            // count, as in Equals.
             return
                 (
                     (
                         (hgvFriedly.GetHashCode() * 397) ^
                         lcvFriendly.GetHashCode()
                     ) * 397 ^ open24Hours.GetHashCode()
-                ) * 397 ^ products?.Where(x => x.IsSelected).Sum(x => (x.Item.GetHashCode() / products.Count)) ?? 0;
+                ) * 397 ^ products?.Where(x => x.IsSelected).Aggregate(0, (hash, x) => hash ^ x.Item.GetHashCode()) ?? 0;
         }
     }
 }
