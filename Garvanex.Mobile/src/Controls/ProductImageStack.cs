@@ -14,32 +14,32 @@ namespace Garvanex.Mobile.Controls
     public class ProductImageStack : StackLayout
     {
         public static readonly BindableProperty ProductsProperty =
-            BindableProperty.Create(nameof(Products), typeof(List<Product>), typeof(ProductImageStack), null, BindingMode.OneWay, (BindableProperty.ValidateValueDelegate)null, (BindableProperty.BindingPropertyChangedDelegate)null, (BindableProperty.BindingPropertyChangingDelegate)null, (BindableProperty.CoerceValueDelegate)null, (BindableProperty.CreateDefaultValueDelegate)null);
+            BindableProperty.Create(nameof(Products), typeof(List<Product>), typeof(ProductImageStack), null, BindingMode.OneWay);
 
         public List<Product> Products
         {
             get
             {
-                return (List<Product>)base.GetValue(ProductsProperty);
+                return (List<Product>)GetValue(ProductsProperty);
             }
             set
             {
-                base.SetValue(ProductsProperty, value);
+                SetValue(ProductsProperty, value);
             }
         }
 
         public static readonly BindableProperty FuelSiteProperty =
-            BindableProperty.Create(nameof(FuelSite), typeof(FuelSite), typeof(ProductImageStack), null, BindingMode.OneWay, (BindableProperty.ValidateValueDelegate)null, new BindableProperty.BindingPropertyChangedDelegate(ProductImageStack.FuelSiteChanged), (BindableProperty.BindingPropertyChangingDelegate)null, (BindableProperty.CoerceValueDelegate)null, (BindableProperty.CreateDefaultValueDelegate)null);
+            BindableProperty.Create(nameof(FuelSite), typeof(FuelSite), typeof(ProductImageStack), null, BindingMode.OneWay, propertyChanged: FuelSiteChanged);
 
         public FuelSite FuelSite
         {
             get
             {
-                return (FuelSite)base.GetValue(FuelSiteProperty);
+                return (FuelSite)GetValue(FuelSiteProperty);
             }
             set
             {
-                base.SetValue(FuelSiteProperty, value);
+                SetValue(FuelSiteProperty, value);
             }
         }
 
@@ -99,7 +99,7 @@ namespace Garvanex.Mobile.Controls
                         new Image
                         {
                             Source = product.ImageUri,
-                            HeightRequest = Device.RuntimePlatform == "Android" ? 25 : 25
+                            HeightRequest = 25
                         },
                         new Label
                         {
@@ -138,7 +138,7 @@ namespace Garvanex.Mobile.Controls
                         new Image
                         {
                             Source = product.ImageUri,
-                            WidthRequest = Device.RuntimePlatform == "Android" ? 50 : 70
+                            WidthRequest = Device.RuntimePlatform == Device.Android ? 50 : 70
                         },
                         new Label
                         {
