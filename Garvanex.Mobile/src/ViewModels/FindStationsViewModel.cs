@@ -10,6 +10,7 @@ using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Services;
 using Garvanex.Mobile.Controls.Commands;
+using Garvanex.Mobile.Core;
 using Garvanex.Mobile.Core.Services;
 using Garvanex.Mobile.Infrastructure.Exceptions;
 using Garvanex.Mobile.Infrastructure.Extensions;
@@ -129,7 +130,7 @@ namespace Garvanex.Mobile.ViewModels
             if (!this.InitialFromSet)
             {
                 this.InitialFromSet = true;
-                this.LocationText = "Current Location";
+                this.LocationText = Constants.CurrentLocationText;
             }
         }
 
@@ -142,7 +143,7 @@ namespace Garvanex.Mobile.ViewModels
                 var permissionStatus = await this._permissionsHandler.EnsureLocationPermissionsAsync();
                 if (permissionStatus != PermissionStatus.Granted)
                 {
-                    Crashes.TrackError(new Exception($"Failed to execute ExecuteGetCurrentLocationCommand. Location permissions not granted."));
+                    Crashes.TrackError(new Exception("Failed to execute ExecuteGetCurrentLocationCommand. Location permissions not granted."));
                     return;
                 }
 
@@ -153,7 +154,7 @@ namespace Garvanex.Mobile.ViewModels
                 // branch.
                 if (this.Coordinates != null)
                 {
-                    this.LocationText = "Current Location";
+                    this.LocationText = Constants.CurrentLocationText;
                 }
                 else
                 {
@@ -165,7 +166,7 @@ namespace Garvanex.Mobile.ViewModels
                     var position = await TryGetLocation(ctSource.Token);
                     this.Coordinates = position;
 
-                    this.LocationText = "Current Location";
+                    this.LocationText = Constants.CurrentLocationText;
                 }
             }
             catch (OperationCanceledException)
@@ -200,14 +201,14 @@ namespace Garvanex.Mobile.ViewModels
                 // The exact text "Current Location" (which this class writes itself) and the words
                 // "nearby" or "here" in any case all mean a fresh device fix. Any other text is
                 // sent to the geocoder as a place name.
-                if (this.LocationText == "Current Location" || this.LocationText.Equals("nearby", StringComparison.OrdinalIgnoreCase) || this.LocationText.Equals("here", StringComparison.OrdinalIgnoreCase))
+                if (this.LocationText == Constants.CurrentLocationText || this.LocationText.Equals("nearby", StringComparison.OrdinalIgnoreCase) || this.LocationText.Equals("here", StringComparison.OrdinalIgnoreCase))
                 {
                     try
                     {
                         var permissionStatus = await this._permissionsHandler.EnsureLocationPermissionsAsync();
                         if (permissionStatus != PermissionStatus.Granted)
                         {
-                            Crashes.TrackError(new Exception($"Failed to execute ExecuteFindPetrolStationsCommand. Location permissions not granted."));
+                            Crashes.TrackError(new Exception("Failed to execute ExecuteFindPetrolStationsCommand. Location permissions not granted."));
                             return;
                         }
 
@@ -277,7 +278,7 @@ namespace Garvanex.Mobile.ViewModels
                 {
                     // Both the text the user searched for and the resolved coordinates are passed
                     // on, so the next page can use the coordinates and also show the text.
-                    await _navigationService.NavigateAsync($"ShowStationsPage", new NavigationParameters
+                    await _navigationService.NavigateAsync("ShowStationsPage", new NavigationParameters
                     {
                         {
                             "searchLocation",
@@ -317,11 +318,11 @@ namespace Garvanex.Mobile.ViewModels
                 throw new GeolocationNotEnabledException();
             }
 
-            var request = CrossGeolocator.Current;
+            var geolocator = CrossGeolocator.Current;
 
             // A null timeout leaves the time limit to the token, so the caller's
             // CancellationTokenSource is the only limit on how long this waits.
-            var currentLocation = await request.GetPositionAsync(null, token);
+            var currentLocation = await geolocator.GetPositionAsync(null, token);
             var location = new LatLng(currentLocation.Latitude, currentLocation.Longitude);
 
             return location;

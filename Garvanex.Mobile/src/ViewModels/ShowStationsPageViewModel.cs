@@ -63,7 +63,7 @@ namespace Garvanex.Mobile.ViewModels
         private bool _showPetrolStationsButton;
         private bool canFetchFuelSites;
 
-        //Used for the NativeMapsOpener
+        // Used for the native map opening service
         private List<LatLng> CurrentRoutePoints;
 
         private FuelSiteDirectionsMode fuelSiteDirectionMode;
@@ -441,8 +441,7 @@ namespace Garvanex.Mobile.ViewModels
                 {
                     try
                     {
-                        var resp = await this.garvanexClient.Images.ListImagesAsync();
-                        images = resp;
+                        images = await this.garvanexClient.Images.ListImagesAsync();
                     }
                     catch (Exception e)
                     {
@@ -522,7 +521,6 @@ namespace Garvanex.Mobile.ViewModels
                 var skip = 0;
                 var take = 100;
 
-                //Product
                 FuelSiteFilter.Clear = false;
 
                 // Snapshot of the previous selection so reloaded products keep their IsSelected
@@ -584,15 +582,15 @@ namespace Garvanex.Mobile.ViewModels
                 // the lowest Order is selected. An empty product list leaves nothing selected.
                 if (FuelSiteFilter.Products.All(x => !x.IsSelected))
                 {
-                    var firstFht = FuelSiteFilter.Products.OrderBy(y => y.Order).FirstOrDefault();
-                    if (firstFht != null)
+                    var firstProduct = FuelSiteFilter.Products.OrderBy(y => y.Order).FirstOrDefault();
+                    if (firstProduct != null)
                     {
-                        firstFht.IsSelected = true;
+                        firstProduct.IsSelected = true;
                     }
                 }
 
                 FuelSiteFilter.Products =
-                    FuelSiteFilter.Products.OrderBy(x => x.Order).ToList().ToList();
+                    FuelSiteFilter.Products.OrderBy(x => x.Order).ToList();
 
                 ProductList = FuelSiteFilter.Products.Select(x => x.Item).ToList();
             }
@@ -832,7 +830,7 @@ namespace Garvanex.Mobile.ViewModels
         {
             try
             {
-                LocationFrom = "Current Location";
+                LocationFrom = Constants.CurrentLocationText;
                 await FindFuelSitesAsync();
             }
             catch (Exception e)
@@ -845,20 +843,20 @@ namespace Garvanex.Mobile.ViewModels
             }
         }
 
-        void ExecutePinClickedCommand(MapPin mapEventArgs)
+        void ExecutePinClickedCommand(MapPin pin)
         {
             try
             {
-                if (mapEventArgs is FuelSiteWaypointPin waypointPin && waypointPin.Cluster != null)
+                if (pin is FuelSiteWaypointPin waypointPin && waypointPin.Cluster != null)
                 {
-                    SelectedFuelSite = (waypointPin).FuelSite;
+                    SelectedFuelSite = waypointPin.FuelSite;
                     OnClusterClicked?.Invoke(this, waypointPin);
                 }
-                else if (mapEventArgs is IFuelSitePin fuelSite)
+                else if (pin is IFuelSitePin fuelSitePin)
                 {
-                    SelectedFuelSite = fuelSite.FuelSite;
+                    SelectedFuelSite = fuelSitePin.FuelSite;
                 }
-                else if (mapEventArgs is ClusteredFuelSitePin clusteredFuelSite)
+                else if (pin is ClusteredFuelSitePin clusteredFuelSite)
                 {
                     OnClusterClicked?.Invoke(this, clusteredFuelSite);
                 }
@@ -873,7 +871,7 @@ namespace Garvanex.Mobile.ViewModels
             }
         }
 
-        void ExecuteMapClickedCommand(Position mapEventArgs)
+        void ExecuteMapClickedCommand(Position position)
         {
             SelectedFuelSite = null;
         }
@@ -926,8 +924,8 @@ namespace Garvanex.Mobile.ViewModels
                     Overlays.Remove(overlay);
                 }
 
-                var lineWidth = Device.RuntimePlatform == "iOS" ? 2f : 10;
-                var lineColor = Device.RuntimePlatform == "iOS" ? Color.Red : Color.DodgerBlue;
+                var lineWidth = Device.RuntimePlatform == Device.iOS ? 2f : 10;
+                var lineColor = Device.RuntimePlatform == Device.iOS ? Color.Red : Color.DodgerBlue;
                 
                 var routeOverlay = new PolylineOverlay
                 {
@@ -1041,7 +1039,7 @@ namespace Garvanex.Mobile.ViewModels
 
                 // On Android only, a second area search runs with a reset radius so pins are
                 // redrawn after the location search.
-                if (Device.RuntimePlatform == "Android")
+                if (Device.RuntimePlatform == Device.Android)
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
@@ -1217,7 +1215,7 @@ namespace Garvanex.Mobile.ViewModels
                         break;
 
                     skip += list.Count;
-                    newSiteList.AddRange(list.ToList());
+                    newSiteList.AddRange(list);
                 }
 
                 return newSiteList;
@@ -1247,7 +1245,7 @@ namespace Garvanex.Mobile.ViewModels
 
                 await CalculateRouteAsync();
 
-                OnRenderingPins?.Invoke(this, System.EventArgs.Empty);
+                OnRenderingPins?.Invoke(this, EventArgs.Empty);
                 
             }
             catch (Exception e)
@@ -1296,9 +1294,9 @@ namespace Garvanex.Mobile.ViewModels
                 
                 // The text "Current Location" (any case) means the device position is used instead
                 // of geocoding.
-                if (LocationFrom?.StartsWith("Current Location", StringComparison.InvariantCultureIgnoreCase) == true)
+                if (LocationFrom?.StartsWith(Constants.CurrentLocationText, StringComparison.InvariantCultureIgnoreCase) == true)
                 {
-                    var get = false;
+                    var locationFailed = false;
                     try
                     {
                         var status = await permissionsHandler.EnsureLocationPermissionsAsync();
@@ -1316,10 +1314,10 @@ namespace Garvanex.Mobile.ViewModels
                     {
                         // Any failure getting permission or position shows one alert below and
                         // stops the search.
-                        get = true;
+                        locationFailed = true;
                     }
 
-                    if (get)
+                    if (locationFailed)
                     {
                         await pageDialogs.DisplayAlertAsync("Location not available",
                             "We could not determine your location", "OK");
@@ -1340,8 +1338,8 @@ namespace Garvanex.Mobile.ViewModels
 
                 // Only fuel-site pins are removed, so route waypoint pins stay until the search
                 // redraws.
-                var previousOverlays = Pins.Where(x => x is IFuelSitePin).ToList();
-                foreach (var pin in previousOverlays)
+                var previousFuelSitePins = Pins.Where(x => x is IFuelSitePin).ToList();
+                foreach (var pin in previousFuelSitePins)
                     Pins.Remove(pin);
 
                 await ExecuteSearchAreaAsync();
@@ -1369,7 +1367,7 @@ namespace Garvanex.Mobile.ViewModels
             
             // A typed start is geocoded; an empty or "Current Location" start uses the device
             // position.
-            if (!locationFrom.IsNullOrWhiteSpace() && !locationFrom.StartsWith("Current Location", StringComparison.InvariantCultureIgnoreCase))
+            if (!locationFrom.IsNullOrWhiteSpace() && !locationFrom.StartsWith(Constants.CurrentLocationText, StringComparison.InvariantCultureIgnoreCase))
             {
                 var geocode = await garvanexClient.Routes.GeocodeLocationNameAsync(LocationFrom);
                 // If geocoding returns null the start becomes null and the route request carries
