@@ -20,13 +20,13 @@ namespace Garvanex.Sdk
             IProductsClient productsClient,
             IFuelSitesClient fuelSitesClient,
             IRouteClient routeClient,
-            IImagesClient images)
+            IImagesClient imagesClient)
         {
             // Nothing is checked here, so a null argument surfaces only when that client is used.
             Products = productsClient;
             FuelSites = fuelSitesClient;
             Routes = routeClient;
-            Images = images;
+            Images = imagesClient;
         }
     }
 }

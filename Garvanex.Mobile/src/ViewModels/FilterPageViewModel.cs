@@ -118,6 +118,6 @@ namespace Garvanex.Mobile.ViewModels
             return $"{totalProducts} cards";
         }
 
-        public bool IsNortera => Garvanex.Mobile.Api.IsKeyfuels();
+        public bool IsNortera => Api.IsKeyfuels();
     }
 }

@@ -60,8 +60,7 @@ namespace Garvanex.Mobile.Core.Services
             {
                 try
                 {
-                    var value = await this.blobCache.GetObject<ListFuelSitesResponse>(cacheKey);
-                    return value;
+                    return await this.blobCache.GetObject<ListFuelSitesResponse>(cacheKey);
                 }
                 catch (Exception)
                 {

@@ -40,8 +40,8 @@ namespace Garvanex.Mobile.Core.Services
         {
             try
             {
-                var value = IOPath.GetFileName(new Uri(url).AbsolutePath);
-                var fullFilePath = IOPath.Combine(PinDirectory, value);
+                var fileName = IOPath.GetFileName(new Uri(url).AbsolutePath);
+                var fullFilePath = IOPath.Combine(PinDirectory, fileName);
 
                 if (await TryToAcquireFile(url, fullFilePath))
                 {
@@ -104,8 +104,8 @@ namespace Garvanex.Mobile.Core.Services
                     // still cached.
                     try
                     {
-                        var value = IOPath.GetFileName(new Uri(url).AbsolutePath);
-                        var fullFilePath = IOPath.Combine(PinDirectory, value);
+                        var fileName = IOPath.GetFileName(new Uri(url).AbsolutePath);
+                        var fullFilePath = IOPath.Combine(PinDirectory, fileName);
                         await TryToAcquireFile(url, fullFilePath);
                     }
                     catch (Exception e)

@@ -32,8 +32,8 @@ namespace Garvanex.Mobile.Infrastructure.Autofac.Modules
                     var httpClient = new HttpClient();
                     // Resolved once, because this cache is a single instance and keeps this client
                     // for the life of the container.
-                    var fc = cc.Resolve<IGarvanexClient>();
-                    return new PinImageCache(httpClient, fc);
+                    var garvanexClient = cc.Resolve<IGarvanexClient>();
+                    return new PinImageCache(httpClient, garvanexClient);
                 }
                 catch (Exception e)
                 {
